@@ -88,6 +88,9 @@ public class ActionTests
 		}
 		NWActionConfig reopened = Adapter(reader).GetConfig(new RetrieveConfigContext { Activity = activity });
 		Assert.Equal(settings, reopened.GetParameterHelpers().Values.Select(helper => helper.Value));
+		// Settings that lack a parameter fail the publish instead of dropping the step.
+		reopened.Parameters = reopened.Parameters.Take(3).ToArray();
+		Assert.ThrowsAny<Exception>(() => Adapter(reader).AddActivityToWorkflow(new PublishContext { Config = reopened, ParentWorkflow = workflow, ParentActivity = workflow }));
 	}
 
 	[Fact]

@@ -130,6 +130,7 @@ namespace elvito.NintexExcelReader
 			catch (Exception ex)
 			{
 				Trace.Write("amx: Fehler in AddActivityToWorkflow: " + ex.ToString());
+				throw;
 			}
 			// The step is added to ParentActivity directly, so there is never a composite to
 			// return.

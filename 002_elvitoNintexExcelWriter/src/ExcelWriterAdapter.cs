@@ -122,8 +122,7 @@ namespace elvito.NintexExcelWriter
         /// <returns></returns>
         public override CompositeActivity AddActivityToWorkflow(PublishContext context)
         {
-            // Any failure while building the activity is only traced, so a bad parameter leaves
-            // the step out of the published workflow without stopping the publish.
+            // Any failure while building the activity is traced and then stops the publish.
             try
             {
                 Dictionary<string, ActivityParameterHelper> parameters = context.Config.GetParameterHelpers();
@@ -157,6 +156,7 @@ namespace elvito.NintexExcelWriter
             catch (Exception e)
             {
                 Trace.Write("amx: Fehler in AddActivityToWorkflow: " + e.ToString());
+                throw;
             }
             // Null tells the host that no new composite container was created; the activity was
             // added directly to the parent.
