@@ -28,40 +28,40 @@ namespace elvito.NintexExcelReader
 
 		public override NWActionConfig GetDefaultConfig(GetDefaultConfigContext context)
 		{
-			NWActionConfig strReturn = new NWActionConfig(this);
+			NWActionConfig config = new NWActionConfig(this);
 
 
 			// The array holds exactly four entries, one per property constant; a new setting needs
 			// a larger array and a matching entry.
-			strReturn.Parameters = new ActivityParameter[4];
+			config.Parameters = new ActivityParameter[4];
 
-			strReturn.Parameters[0] = new ActivityParameter();
-			strReturn.Parameters[0].Name = WorkbookUrlProperty;
-			strReturn.Parameters[0].PrimitiveValue = new PrimitiveValue();
-			strReturn.Parameters[0].PrimitiveValue.Value = string.Empty;
-			strReturn.Parameters[0].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
+			config.Parameters[0] = new ActivityParameter();
+			config.Parameters[0].Name = WorkbookUrlProperty;
+			config.Parameters[0].PrimitiveValue = new PrimitiveValue();
+			config.Parameters[0].PrimitiveValue.Value = string.Empty;
+			config.Parameters[0].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
 
-			strReturn.Parameters[1] = new ActivityParameter();
-			strReturn.Parameters[1].Name = SheetNameProperty;
-			strReturn.Parameters[1].PrimitiveValue = new PrimitiveValue();
-			strReturn.Parameters[1].PrimitiveValue.Value = string.Empty;
-			strReturn.Parameters[1].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
+			config.Parameters[1] = new ActivityParameter();
+			config.Parameters[1].Name = SheetNameProperty;
+			config.Parameters[1].PrimitiveValue = new PrimitiveValue();
+			config.Parameters[1].PrimitiveValue.Value = string.Empty;
+			config.Parameters[1].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
 
-			strReturn.Parameters[2] = new ActivityParameter();
-			strReturn.Parameters[2].Name = CellReferenceProperty;
-			strReturn.Parameters[2].PrimitiveValue = new PrimitiveValue();
-			strReturn.Parameters[2].PrimitiveValue.Value = string.Empty;
-			strReturn.Parameters[2].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
+			config.Parameters[2] = new ActivityParameter();
+			config.Parameters[2].Name = CellReferenceProperty;
+			config.Parameters[2].PrimitiveValue = new PrimitiveValue();
+			config.Parameters[2].PrimitiveValue.Value = string.Empty;
+			config.Parameters[2].PrimitiveValue.ValueType = SPFieldType.Text.ToString();
 
-			strReturn.Parameters[3] = new ActivityParameter();
-			strReturn.Parameters[3].Name = CellValueOutputProperty;
+			config.Parameters[3] = new ActivityParameter();
+			config.Parameters[3].Name = CellValueOutputProperty;
 			// The output is a workflow variable, not a text value, so the result can be written
 			// back into the workflow.
-			strReturn.Parameters[3].Variable = new NWWorkflowVariable();
+			config.Parameters[3].Variable = new NWWorkflowVariable();
 			
-			strReturn.TLabel = ActivityReferenceCollection.FindByAdapter(this).Name; 
+			config.TLabel = ActivityReferenceCollection.FindByAdapter(this).Name; 
 
-			return strReturn;
+			return config;
 		}
 
 		/// <summary>
@@ -106,26 +106,26 @@ namespace elvito.NintexExcelReader
 			{
 				Dictionary<string, ActivityParameterHelper> parameterHelpers = context.Config.GetParameterHelpers();
 
-				ExcelReaderActivity strActivity = new ExcelReaderActivity();
+				ExcelReaderActivity activity = new ExcelReaderActivity();
                                                
-				parameterHelpers[WorkbookUrlProperty].AssignTo(strActivity, ExcelReaderActivity.WorkbookUrlProperty, context);
-				parameterHelpers[SheetNameProperty].AssignTo(strActivity, ExcelReaderActivity.SheetNameProperty, context);
-				parameterHelpers[CellReferenceProperty].AssignTo(strActivity, ExcelReaderActivity.CellReferenceProperty, context);
-				parameterHelpers[CellValueOutputProperty].AssignTo(strActivity, ExcelReaderActivity.CellValueOutputProperty, context);
+				parameterHelpers[WorkbookUrlProperty].AssignTo(activity, ExcelReaderActivity.WorkbookUrlProperty, context);
+				parameterHelpers[SheetNameProperty].AssignTo(activity, ExcelReaderActivity.SheetNameProperty, context);
+				parameterHelpers[CellReferenceProperty].AssignTo(activity, ExcelReaderActivity.CellReferenceProperty, context);
+				parameterHelpers[CellValueOutputProperty].AssignTo(activity, ExcelReaderActivity.CellValueOutputProperty, context);
 				
 				// These bindings point at the parent workflow's "__context", "__item" and "__list"
 				// members; the activity reads its site and item through them at run time.
-				strActivity.SetBinding(ExcelReaderActivity.__ContextProperty, new ActivityBind(context.ParentWorkflow.Name, "__context"));
-				strActivity.SetBinding(ExcelReaderActivity.__ListItemProperty, new ActivityBind(context.ParentWorkflow.Name, "__item"));
-				strActivity.SetBinding(ExcelReaderActivity.__ListIdProperty, new ActivityBind(context.ParentWorkflow.Name, "__list"));
+				activity.SetBinding(ExcelReaderActivity.__ContextProperty, new ActivityBind(context.ParentWorkflow.Name, "__context"));
+				activity.SetBinding(ExcelReaderActivity.__ListItemProperty, new ActivityBind(context.ParentWorkflow.Name, "__item"));
+				activity.SetBinding(ExcelReaderActivity.__ListIdProperty, new ActivityBind(context.ParentWorkflow.Name, "__list"));
 																
 				ActivityFlags flags = new ActivityFlags();
 
 				flags.AddLabelsFromConfig(context);
 
-				flags.AssignTo(strActivity);
+				flags.AssignTo(activity);
 
-				context.ParentActivity.Activities.Add(strActivity);
+				context.ParentActivity.Activities.Add(activity);
 			}
 			catch (Exception ex)
 			{
