@@ -100,7 +100,7 @@ namespace elvito.NintexExcelReader
 			return boReturn;
 		}
 
-		public override System.Workflow.ComponentModel.CompositeActivity AddActivityToWorkflow(PublishContext context)
+		public override CompositeActivity AddActivityToWorkflow(PublishContext context)
 		{
 			try
 			{

@@ -15,7 +15,7 @@ namespace elvito.NintexExcelWriter
     /// <summary>
     /// Adapter class
     /// </summary>
-    public class ExcelWriterAdapter : Nintex.Workflow.Activities.Adapters.GenericRenderingAction
+    public class ExcelWriterAdapter : GenericRenderingAction
     {
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace elvito.NintexExcelWriter
             Dictionary<string, ActivityParameterHelper> parameters = context.Configuration.GetParameterHelpers();
             // Only the workbook URL appears in the designer summary; sheet, cell and value are not
             // shown.
-            return new ActionSummary("Daten in Exceldatei schreiben: \"{0}\".", new object[] { parameters[WorkbookUrlProperty].Value });
+            return new ActionSummary("Daten in Exceldatei schreiben: \"{0}\".", parameters[WorkbookUrlProperty].Value);
 
         }
     }
